@@ -1,0 +1,168 @@
+using System;
+using System.IO;
+using System.Reflection;
+using EasyStorage;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+// One Game per process at a time: the game tests run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SureShot
+{
+    /// <summary>
+    /// The real game on a real GraphicsDevice (under Xvfb), stepped frame by frame with a fixed
+    /// 1/60 s GameTime. The pads, the sign-in and full mode are set through the stand-ins.
+    /// </summary>
+    class TestGame : SureShot, IDisposable
+    {
+        // MonoGame runs the load threads' GL work on the thread it takes for the UI thread, in
+        // Threading.Run; xunit may run each test on another thread.
+        static readonly Type threading = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading");
+        static readonly MethodInfo runUIThreadWork = threading.GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+
+        public static readonly TimeSpan Frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
+        public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "sureshot-test-" + Guid.NewGuid().ToString("N"));
+        TimeSpan total;
+        public bool Exited;
+
+        public TestGame(bool fullMode = false, GamePadType padOne = GamePadType.GamePad, string saveFolder = null)
+        {
+            threading.GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Environment.CurrentManagedThreadId);
+            if (saveFolder != null)
+                SaveFolder = saveFolder;
+            SharedSaveDevice.RootFolder = SaveFolder;
+            Guide.IsTrialMode = !fullMode;
+            for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
+            {
+                Gamer.SignedInGamers[i] = null;
+                GamePad.SetState(i, i == PlayerIndex.One ? Pad() : new GamePadState());
+                GamePad.SetType(i, i == PlayerIndex.One ? padOne : GamePadType.GamePad);
+            }
+            Global.highScores = null;
+            Global.RoundTime = new TimeSpan(0, 2, 0);
+            Exiting += (s, e) => Exited = true;
+            RunOneFrame();
+        }
+
+        public static GamePadState Pad(Buttons buttons = 0, float leftStickY = 0, float rightStickX = 0)
+        {
+            return new GamePadState(new GamePadThumbSticks(new Vector2(0, leftStickY), new Vector2(rightStickX, 0)),
+                new GamePadTriggers(), new GamePadButtons(buttons), new GamePadDPad(
+                    Has(buttons, Buttons.DPadUp), Has(buttons, Buttons.DPadDown), Has(buttons, Buttons.DPadLeft), Has(buttons, Buttons.DPadRight)));
+        }
+
+        static ButtonState Has(Buttons buttons, Buttons one)
+        {
+            return (buttons & one) != 0 ? ButtonState.Pressed : ButtonState.Released;
+        }
+
+        public void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                runUIThreadWork.Invoke(null, null);
+                total += Frame;
+                var time = new GameTime(total, Frame);
+                Update(time);
+                if (i % 10 == 0)
+                    Draw(time);
+            }
+        }
+
+        /// <summary>Steps until done; the screens load on their own threads, so this waits by the clock.</summary>
+        public void StepUntil(Func<bool> done, int seconds = 30)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (clock.Elapsed.TotalSeconds < seconds && !done())
+                Step();
+            Assert.True(done(), "the game did not get there: " + currentScreen + " " + currentScreen.CurrentScreenState + " " + nextScreen);
+        }
+
+        /// <summary>Holds the buttons for one frame on a pad, then lets go for one.</summary>
+        public void Press(Buttons buttons, PlayerIndex pad = PlayerIndex.One)
+        {
+            GamePad.SetState(pad, Pad(buttons));
+            Step();
+            GamePad.SetState(pad, Pad());
+            Step();
+        }
+
+        public T Screen<T>() where T : Screen
+        {
+            return currentScreen as T;
+        }
+
+        /// <summary>Splash, then the title screen, running.</summary>
+        public TitleScreen ToTitle()
+        {
+            StepUntil(() => Screen<TitleScreen>() != null && currentScreen.CurrentScreenState == global::SureShot.Screen.ScreenState.Running);
+            Step(70);
+            return Screen<TitleScreen>();
+        }
+
+        /// <summary>Title, Press Start (signs pad one in), the menu open.</summary>
+        public TitleScreen ToMenu()
+        {
+            TitleScreen title = ToTitle();
+            Press(Buttons.Start);
+            Step();
+            Assert.True(Field<bool>(title, "showMenu"));
+            return title;
+        }
+
+        /// <summary>Moves the menu to the entry and presses A.</summary>
+        public void Choose(string entry)
+        {
+            TitleScreen title = Screen<TitleScreen>();
+            while (Field<int>(title, "menuSelection") > 0)
+                Press(Buttons.DPadUp);
+            var menu = Field<System.Collections.IList>(title, "menu");
+            for (int i = 0; i < menu.Count && Field<string>(menu[Field<int>(title, "menuSelection")], "text") != entry; i++)
+                Press(Buttons.DPadDown);
+            Press(Buttons.A);
+        }
+
+        public object DisplayInfo { get { return Field<object>(Screen<TitleScreen>(), "displayInfo"); } }
+
+        public bool Showing(string page)
+        {
+            return Call<bool>(DisplayInfo, "isShowing") && Field<object>(DisplayInfo, "toDraw") == Field<object>(DisplayInfo, page);
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)FieldOf(owner, name).GetValue(owner);
+        }
+
+        public static void SetField(object owner, string name, object value)
+        {
+            FieldOf(owner, name).SetValue(owner, value);
+        }
+
+        static FieldInfo FieldOf(object owner, string name)
+        {
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                    return f;
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        public static T Call<T>(object owner, string name, params object[] args)
+        {
+            return (T)owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(owner, args);
+        }
+
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            if (Directory.Exists(SaveFolder))
+                Directory.Delete(SaveFolder, true);
+        }
+    }
+}
