@@ -5,6 +5,7 @@ using EasyStorage;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 // One Game per process at a time: the game tests run one after another.
@@ -14,7 +15,7 @@ namespace SureShot
 {
     /// <summary>
     /// The real game on a real GraphicsDevice (under Xvfb), stepped frame by frame with a fixed
-    /// 1/60 s GameTime. The pads, the sign-in and full mode are set through the stand-ins.
+    /// 1/60 s GameTime; Render draws a frame. The pads, the sign-in and full mode are set through the stand-ins.
     /// </summary>
     class TestGame : SureShot, IDisposable
     {
@@ -25,14 +26,20 @@ namespace SureShot
 
         public static readonly TimeSpan Frame = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
         public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "sureshot-test-" + Guid.NewGuid().ToString("N"));
+        readonly bool ownFolder = true;
         TimeSpan total;
         public bool Exited;
 
         public TestGame(bool fullMode = false, GamePadType padOne = GamePadType.GamePad, string saveFolder = null)
         {
             threading.GetField("_mainThreadId", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Environment.CurrentManagedThreadId);
+            // Disposing a Game clears MonoGame's reader registrations; the stand-in's goes back in.
+            Microsoft.Xna.Framework.Content.VideoReader.Register();
             if (saveFolder != null)
+            {
                 SaveFolder = saveFolder;
+                ownFolder = false;
+            }
             SharedSaveDevice.RootFolder = SaveFolder;
             Guide.IsTrialMode = !fullMode;
             for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
@@ -67,9 +74,13 @@ namespace SureShot
                 total += Frame;
                 var time = new GameTime(total, Frame);
                 Update(time);
-                if (i % 10 == 0)
-                    Draw(time);
             }
+        }
+
+        /// <summary>Draws one frame to the back buffer. Steps don't draw: software GL is slow.</summary>
+        public void Render()
+        {
+            Draw(new GameTime(total, Frame));
         }
 
         /// <summary>Steps until done; the screens load on their own threads, so this waits by the clock.</summary>
@@ -95,22 +106,49 @@ namespace SureShot
             return currentScreen as T;
         }
 
-        /// <summary>Splash, then the title screen, running.</summary>
+        /// <summary>Splash, then the title screen, running, with the sign in focus.</summary>
         public TitleScreen ToTitle()
         {
-            StepUntil(() => Screen<TitleScreen>() != null && currentScreen.CurrentScreenState == global::SureShot.Screen.ScreenState.Running);
-            Step(70);
+            StepUntil(() => Screen<TitleScreen>() != null && currentScreen.CurrentScreenState == global::SureShot.Screen.ScreenState.Running
+                && Call<bool>(Field<object>(currentScreen, "signPost"), "hasFocus"));
             return Screen<TitleScreen>();
         }
 
-        /// <summary>Title, Press Start (signs pad one in), the menu open.</summary>
+        /// <summary>Holds Start for two frames: the first signs pad one in, the second opens the menu.</summary>
+        public void PressStartToSignIn(PlayerIndex pad = PlayerIndex.One)
+        {
+            GamePad.SetState(pad, Pad(Buttons.Start));
+            Step(2);
+            GamePad.SetState(pad, Pad());
+            Step();
+        }
+
+        /// <summary>Title, Press Start, the menu open.</summary>
         public TitleScreen ToMenu()
         {
             TitleScreen title = ToTitle();
-            Press(Buttons.Start);
-            Step();
+            PressStartToSignIn();
             Assert.True(Field<bool>(title, "showMenu"));
             return title;
+        }
+
+        /// <summary>Whether the pixel on the back buffer after Render has the colour.</summary>
+        public bool PixelIs(int x, int y, Color colour)
+        {
+            var pixel = new Color[1];
+            GraphicsDevice.GetBackBufferData(new Rectangle(x, y, 1, 1), pixel, 0, 1);
+            return pixel[0] == colour;
+        }
+
+        /// <summary>Runs the action and returns what it printed.</summary>
+        public static string Printed(Action action)
+        {
+            TextWriter old = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try { action(); }
+            finally { Console.SetOut(old); }
+            return printed.ToString();
         }
 
         /// <summary>Moves the menu to the entry and presses A.</summary>
@@ -123,6 +161,24 @@ namespace SureShot
             for (int i = 0; i < menu.Count && Field<string>(menu[Field<int>(title, "menuSelection")], "text") != entry; i++)
                 Press(Buttons.DPadDown);
             Press(Buttons.A);
+        }
+
+        /// <summary>Menu, Single Player, through Get Ready and GO to the running round.</summary>
+        public GameScreen ToRound()
+        {
+            Choose("Single Player");
+            StepUntil(() => Screen<GameScreen>() != null && Field<GameScreen.GameState>(currentScreen, "gameState") == GameScreen.GameState.Running);
+            return Screen<GameScreen>();
+        }
+
+        /// <summary>Puts a mole (not a rabbit) up in the hole and lets it start to rise.</summary>
+        public TargetLoc RaiseMole(int hole)
+        {
+            TargetLoc target = Field<TargetLoc[]>(currentScreen, "targets")[hole];
+            do target.ShowTarget(TimeSpan.FromSeconds(5));
+            while (target.type != TargetLoc.Target_Type.Mole);
+            Step();
+            return target;
         }
 
         public object DisplayInfo { get { return Field<object>(Screen<TitleScreen>(), "displayInfo"); } }
@@ -160,8 +216,9 @@ namespace SureShot
 
         void IDisposable.Dispose()
         {
+            MediaPlayer.Stop();
             Dispose();
-            if (Directory.Exists(SaveFolder))
+            if (ownFolder && Directory.Exists(SaveFolder))
                 Directory.Delete(SaveFolder, true);
         }
     }
