@@ -53,6 +53,10 @@ namespace SureShot
                 Gamer.SignedInGamers[PlayerIndex.One] = null;
                 game.Step();
                 Assert.False(Field<bool>(title, "showMenu"));
+
+                MediaPlayer.Stop();
+                game.Step(7 * 60 + 2);
+                Assert.Equal(MediaState.Playing, MediaPlayer.State);
             }
         }
 
@@ -259,7 +263,7 @@ namespace SureShot
             {
                 GamePad.SetState(PlayerIndex.Two, Pad());
                 game.ToMenu();
-                Global.RoundTime = TimeSpan.FromSeconds(3);
+                Global.RoundTime = TimeSpan.FromSeconds(6);
                 game.Choose("MultiPlayer");
                 game.StepUntil(() => Call<bool>(game.DisplayInfo, "isShowing"));
                 Assert.Equal(Field<object>(game.DisplayInfo, "multiplayerRendered"), Field<object>(game.DisplayInfo, "toDraw"));
@@ -280,6 +284,30 @@ namespace SureShot
                 game.Press(Buttons.DPadLeft, PlayerIndex.Two);
                 Assert.Equal(10, Global.players[1].getScore());
                 Assert.Equal(Color.Green, Global.players[1].getColor());
+
+                // Three hits from pad one, then pad two's hit breaks that chain; a rabbit costs 10.
+                for (int i = 0; i < 3; i++)
+                {
+                    game.Step(10);
+                    game.RaiseMole(0);
+                    game.Press(Buttons.DPadUp);
+                }
+                Assert.Equal(3, Global.players[0].getCombo());
+                game.Step(10);
+                game.RaiseMole(1);
+                game.Press(Buttons.DPadDown, PlayerIndex.Two);
+                Assert.Equal(0, Global.players[0].getCombo());
+                Assert.Equal(20, Global.players[1].getScore());
+                var messages = Field<DisplayMessage>(round, "displayMessage");
+                string broken = "Player Two has broken\nPlayer One's chain!";
+                Assert.True(Field<string>(messages, "currentString") == broken || Field<System.Collections.Generic.List<string>>(messages, "toDisplay").Contains(broken));
+                TargetLoc rabbit = Field<TargetLoc[]>(round, "targets")[3];
+                do rabbit.ShowTarget(TimeSpan.FromSeconds(5));
+                while (rabbit.type != TargetLoc.Target_Type.Rabbit);
+                game.Step(10);
+                game.Press(Buttons.DPadRight, PlayerIndex.Two);
+                Assert.Equal(10, Global.players[1].getScore());
+                Assert.Equal(0, Global.players[1].getCombo());
 
                 ResultsScreen results = Field<ResultsScreen>(round, "resultsScreen");
                 game.StepUntil(() => results.isComplete());
