@@ -54,10 +54,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public IAsyncResult BeginGetProfile(AsyncCallback callback, object asyncState)
         {
-            var result = new CompletedResult(asyncState);
-            if (callback != null)
-                callback(result);
-            return result;
+            return CompletedResult.Complete(callback, asyncState);
         }
 
         public GamerProfile EndGetProfile(IAsyncResult result)
@@ -119,10 +116,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             int focusButton, MessageBoxIcon icon, AsyncCallback callback, object state)
         {
             Console.WriteLine(title + ": " + text);
-            var result = new CompletedResult(state);
-            if (callback != null)
-                callback(result);
-            return result;
+            return CompletedResult.Complete(callback, state);
         }
 
         public static void ShowComposeMessage(PlayerIndex player, string text, IEnumerable<Gamer> recipients)
@@ -133,7 +127,17 @@ namespace Microsoft.Xna.Framework.GamerServices
 
     class CompletedResult : IAsyncResult
     {
-        public CompletedResult(object state) { AsyncState = state; }
+        CompletedResult(object state) { AsyncState = state; }
+
+        /// <summary>A call that is already done: the callback runs before it returns.</summary>
+        public static IAsyncResult Complete(AsyncCallback callback, object state)
+        {
+            var result = new CompletedResult(state);
+            if (callback != null)
+                callback(result);
+            return result;
+        }
+
         public object AsyncState { get; }
         public WaitHandle AsyncWaitHandle { get; } = new ManualResetEvent(true);
         public bool CompletedSynchronously { get { return true; } }

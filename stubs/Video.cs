@@ -119,7 +119,7 @@ namespace Microsoft.Xna.Framework.Content
             for (int i = 4; i + 4 < data.Length; i++)
             {
                 string box = System.Text.Encoding.ASCII.GetString(data, i, 4);
-                bool wide = i + 4 < data.Length && data[i + 4] == 1;
+                bool wide = data[i + 4] == 1;
                 if (box == "mvhd" && durationMs == 0)
                 {
                     int at = i + 8 + (wide ? 16 : 8);

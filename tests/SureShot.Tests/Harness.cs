@@ -92,11 +92,11 @@ namespace SureShot
             Assert.True(done(), "the game did not get there: " + currentScreen + " " + currentScreen.CurrentScreenState + " " + nextScreen);
         }
 
-        /// <summary>Holds the buttons for one frame on a pad, then lets go for one.</summary>
-        public void Press(Buttons buttons, PlayerIndex pad = PlayerIndex.One)
+        /// <summary>Holds the buttons on a pad for some frames (one unless told), then lets go for one.</summary>
+        public void Press(Buttons buttons, PlayerIndex pad = PlayerIndex.One, int heldFrames = 1)
         {
             GamePad.SetState(pad, Pad(buttons));
-            Step();
+            Step(heldFrames);
             GamePad.SetState(pad, Pad());
             Step();
         }
@@ -117,10 +117,7 @@ namespace SureShot
         /// <summary>Holds Start for two frames: the first signs pad one in, the second opens the menu.</summary>
         public void PressStartToSignIn(PlayerIndex pad = PlayerIndex.One)
         {
-            GamePad.SetState(pad, Pad(Buttons.Start));
-            Step(2);
-            GamePad.SetState(pad, Pad());
-            Step();
+            Press(Buttons.Start, pad, 2);
         }
 
         /// <summary>Title, Press Start, the menu open.</summary>
@@ -171,12 +168,18 @@ namespace SureShot
             return Screen<GameScreen>();
         }
 
+        /// <summary>Shows the target until the random pick is the wanted kind.</summary>
+        public static void ShowAs(TargetLoc target, TargetLoc.Target_Type type, TimeSpan timeToWait)
+        {
+            do target.ShowTarget(timeToWait);
+            while (target.type != type);
+        }
+
         /// <summary>Puts a mole (not a rabbit) up in the hole and lets it start to rise.</summary>
         public TargetLoc RaiseMole(int hole)
         {
             TargetLoc target = Field<TargetLoc[]>(currentScreen, "targets")[hole];
-            do target.ShowTarget(TimeSpan.FromSeconds(5));
-            while (target.type != TargetLoc.Target_Type.Mole);
+            ShowAs(target, TargetLoc.Target_Type.Mole, TimeSpan.FromSeconds(5));
             Step();
             return target;
         }

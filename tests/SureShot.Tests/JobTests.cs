@@ -302,8 +302,7 @@ namespace SureShot
                 string broken = "Player Two has broken\nPlayer One's chain!";
                 Assert.True(Field<string>(messages, "currentString") == broken || Field<System.Collections.Generic.List<string>>(messages, "toDisplay").Contains(broken));
                 TargetLoc rabbit = Field<TargetLoc[]>(round, "targets")[3];
-                do rabbit.ShowTarget(TimeSpan.FromSeconds(5));
-                while (rabbit.type != TargetLoc.Target_Type.Rabbit);
+                ShowAs(rabbit, TargetLoc.Target_Type.Rabbit, TimeSpan.FromSeconds(5));
                 game.Step(10);
                 game.Press(Buttons.DPadRight, PlayerIndex.Two);
                 Assert.Equal(10, Global.players[1].getScore());

@@ -141,8 +141,7 @@ namespace SureShot
                 Assert.Equal(TimeSpan.FromMilliseconds(1250), Field<TimeSpan>(round, "timeToWait"));
 
                 TargetLoc rabbit = Field<TargetLoc[]>(round, "targets")[1];
-                do rabbit.ShowTarget(TimeSpan.FromSeconds(5));
-                while (rabbit.type != TargetLoc.Target_Type.Rabbit);
+                ShowAs(rabbit, TargetLoc.Target_Type.Rabbit, TimeSpan.FromSeconds(5));
                 game.Step();
                 game.Press(Buttons.DPadDown);
                 Assert.Equal(0, player.getCombo());
@@ -228,16 +227,14 @@ namespace SureShot
 
                 TargetLoc target = hole();
                 Assert.Equal(TargetLoc.Target_Result.Miss, target.shootAtTarget(Color.Red, true));
-                do target.ShowTarget(TimeSpan.FromSeconds(1));
-                while (target.type != TargetLoc.Target_Type.Mole);
+                ShowAs(target, TargetLoc.Target_Type.Mole, TimeSpan.FromSeconds(1));
                 target.Update(frame);
                 Assert.True(target.isShowing());
                 Assert.Equal(TargetLoc.Target_Result.Hit, target.shootAtTarget(Color.Red, true));
                 Assert.Equal(TargetLoc.Target_Result.Already_Hit, target.shootAtTarget(Color.Red, true));
 
                 target = hole();
-                do target.ShowTarget(TimeSpan.FromSeconds(1));
-                while (target.type != TargetLoc.Target_Type.Rabbit);
+                ShowAs(target, TargetLoc.Target_Type.Rabbit, TimeSpan.FromSeconds(1));
                 target.Update(frame);
                 Assert.Equal(TargetLoc.Target_Result.Rabbit, target.shootAtTarget(Color.Red, true));
 
