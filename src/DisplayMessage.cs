@@ -238,9 +238,9 @@ namespace SureShot
                     byte toColor = 15;
 
                     color.A = (byte)MathHelper.Clamp((float)(color.A - toColor), 0, 255);
-                    color.B = (byte)MathHelper.Clamp((float)(color.A - toColor), 0, 255);
-                    color.R = (byte)MathHelper.Clamp((float)(color.A - toColor), 0, 255);
-                    color.G = (byte)MathHelper.Clamp((float)(color.A - toColor), 0, 255);
+                    color.B = (byte)MathHelper.Clamp((float)(color.B - toColor), 0, 255);
+                    color.R = (byte)MathHelper.Clamp((float)(color.R - toColor), 0, 255);
+                    color.G = (byte)MathHelper.Clamp((float)(color.G - toColor), 0, 255);
                     scale += 0.1f;
 
                 }

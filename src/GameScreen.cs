@@ -413,9 +413,9 @@ namespace SureShot
         }
         void UpdateSinglePlayer(GameTime gameTime)
         {
-            // A controller that is no longer connected pauses the game, and only a Start press
-            // resumes it; Start is ignored outside the running phase.
-            if (!GamePad.GetState(player.controller.getIndex()).IsConnected && !paused)
+            // A controller that is no longer connected pauses the running game, and only a Start
+            // press resumes it; Start is ignored outside the running phase.
+            if (!GamePad.GetState(player.controller.getIndex()).IsConnected && !paused && gameState == GameState.Running)
                 paused = true;
             if (player.controller.Start_Pressed() && gameState == GameState.Running)
             {
@@ -573,8 +573,8 @@ namespace SureShot
                             }
                         }
                     // Any active player can pause, unpause or quit, and a disconnected pad pauses
-                    // the game for everyone.
-                    if (!GamePad.GetState(player1.controller.getIndex()).IsConnected && !paused)
+                    // the running game for everyone.
+                    if (!GamePad.GetState(player1.controller.getIndex()).IsConnected && !paused && gameState == GameState.Running)
                         paused = true;
                     if(player1.controller.Start_Pressed() && gameState == GameState.Running) paused = !paused;
                     if (paused)

@@ -174,6 +174,7 @@ namespace SureShot
             Stream pic = profile.GetGamerPicture();
 
             gamerPic = Texture2D.FromStream(Global.GraphicsDevice, pic);
+            pic.Dispose();
 
             RenderDetails();
 
@@ -445,8 +446,8 @@ namespace SureShot
             if (profile != null && !playerReady)
                 RetrievePic();
 
-            // Loaded at most once, and only for single-player.
-            if (!statsLoaded && Global.SaveDevice.IsReady && !multiplayer)
+            // Loaded at most once, only for single-player, once a gamer is signed in.
+            if (!statsLoaded && Global.SaveDevice.IsReady && !multiplayer && gamer != null)
             {
                 bestStats = LoadStats();
                 statsLoaded = true;

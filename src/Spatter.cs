@@ -150,6 +150,7 @@ namespace SureShot
                 {
                     spatterToDraw.Add(spatter[i]);
                     spatter.Remove(spatter[i]);
+                    i--;
                 }
             }
             if (spatterToDraw.Count >= 100)
@@ -262,7 +263,7 @@ namespace SureShot
                 // passing through. It also keeps the drop from rising above -100.
                 loc.Y = MathHelper.Clamp(loc.Y, -100, splatLoc);
             }
-            else if (!playedSound && splatSound != null)
+            if (destinationReached() && !playedSound && splatSound != null)
             {
                 // The flag is set before the state check, so each drop tries only once. Since all
                 // drops share one instance, a drop that lands while the sound is already playing

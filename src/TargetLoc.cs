@@ -72,6 +72,7 @@ namespace SureShot
         TimeSpan maxShakeTime = new TimeSpan(0, 0, 0, 0, 250);
         TimeSpan shakeFreq = new TimeSpan(0, 0, 0, 0, 25);
         TimeSpan currentShakeFreq = new TimeSpan();
+        TimeSpan currentShakeTime = new TimeSpan();
         Vector2 shakeBy = new Vector2(0, 0);
         
         public TargetLoc(Texture2D biIn, Texture2D fiIn, Texture2D targetIn, Texture2D rabbitIn, Texture2D bulletHoleIn, Texture2D crossIn, SoundEffect errorIn, Vector2 locToDrawIn, float scaleIn, float layerIn, GraphicsDevice GraphicsDeviceIn)
@@ -202,9 +203,9 @@ namespace SureShot
                 areaToDraw = new Rectangle(backImage.Width * rand.Next(frames), backImage.Height, backImage.Width, backImage.Height);
 
                 shakeTarget = true;
-                renderImage();
                 if (toShowCross)
                     displayCross();
+                renderImage();
 
                 return Target_Result.Rabbit;
             }
@@ -224,6 +225,7 @@ namespace SureShot
             else if (showTarget == true && shot == true)
             {
                 shakeTarget = true;
+                renderImage();
                 return Target_Result.Already_Hit;
             }
             else
@@ -366,14 +368,12 @@ namespace SureShot
                     shakeBy.Y = rand.Next(-maxShakeBy, maxShakeBy);
                 }
 
-                // This uses currentTime, the same field as the show timer. A shake therefore also
-                // moves the show countdown, and ending the shake resets it to zero.
-                currentTime += gameTime.ElapsedGameTime;
+                currentShakeTime += gameTime.ElapsedGameTime;
 
-                if (currentTime >= maxShakeTime)
+                if (currentShakeTime >= maxShakeTime)
                 {
                     shakeTarget = false;
-                    currentTime = TimeSpan.Zero;
+                    currentShakeTime = TimeSpan.Zero;
                     shakeBy = new Vector2(0, 0);
                 }
             }

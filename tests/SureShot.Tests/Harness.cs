@@ -73,6 +73,7 @@ namespace SureShot
                 runUIThreadWork.Invoke(null, null);
                 total += Frame;
                 var time = new GameTime(total, Frame);
+                FrameworkDispatcher.Update();
                 Update(time);
             }
         }

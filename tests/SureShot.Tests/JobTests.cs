@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -57,6 +58,19 @@ namespace SureShot
                 MediaPlayer.Stop();
                 game.Step(7 * 60 + 2);
                 Assert.Equal(MediaState.Playing, MediaPlayer.State);
+
+                // Signed out while the round loads: the round goes back to the title.
+                game.PressStartToSignIn();
+                game.Choose("Single Player");
+                Gamer.SignedInGamers[PlayerIndex.One] = null;
+                game.StepUntil(() => game.Screen<GameScreen>() != null);
+                // At the pace of the game: the round clicks each frame until the title is up.
+                for (int i = 0; i < 1800 && game.Screen<TitleScreen>() == null; i++)
+                {
+                    game.Step();
+                    System.Threading.Thread.Sleep(16);
+                }
+                Assert.NotNull(game.Screen<TitleScreen>());
             }
         }
 
@@ -111,6 +125,9 @@ namespace SureShot
                 game.Render();
                 Assert.Equal(2, player.getCurrentScores().maxCombo);
                 Assert.Equal(2, player.getCurrentScores().molesKilled);
+                var spatter = Field<SpatterManager>(round, "spatterManager");
+                game.StepUntil(() => Field<List<Spatter>>(spatter, "spatterToDraw").Count > 0, 5);
+                Assert.All(Field<List<Spatter>>(spatter, "spatterToDraw"), drop => Assert.True(Field<bool>(drop, "playedSound")));
 
                 game.Press(Buttons.Start);
                 Assert.True(Field<bool>(round, "paused"));
@@ -276,6 +293,11 @@ namespace SureShot
                 Assert.Equal(2, Call<int>(game.DisplayInfo, "noForMultiplayer"));
                 game.Press(Buttons.Start);
 
+                // Pad two lost and found again during Get Ready: the round still starts.
+                game.StepUntil(() => game.Screen<GameScreen>() != null);
+                GamePad.SetState(PlayerIndex.Two, new GamePadState());
+                game.Step();
+                GamePad.SetState(PlayerIndex.Two, Pad());
                 game.StepUntil(() => game.Screen<GameScreen>() != null && Field<GameScreen.GameState>(game.currentScreen, "gameState") == GameScreen.GameState.Running);
                 GameScreen round = game.Screen<GameScreen>();
                 Assert.Equal(GameScreen.GameType.Multi, Field<GameScreen.GameType>(round, "gameType"));

@@ -175,7 +175,15 @@ namespace SureShot
             {
                 game.ToMenu();
                 Global.RoundTime = TimeSpan.FromSeconds(1);
-                GameScreen round = game.ToRound();
+                game.Choose("Single Player");
+                game.StepUntil(() => game.Screen<GameScreen>() != null);
+                GameScreen round = game.Screen<GameScreen>();
+                // Lost and found again during Get Ready: the round still starts.
+                GamePad.SetState(PlayerIndex.One, new GamePadState());
+                game.Step();
+                GamePad.SetState(PlayerIndex.One, Pad());
+                game.StepUntil(() => Field<GameScreen.GameState>(round, "gameState") == GameScreen.GameState.Running, 10);
+
                 GamePad.SetState(PlayerIndex.One, new GamePadState());
                 game.Step();
                 Assert.True(Field<bool>(round, "paused"));
