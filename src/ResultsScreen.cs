@@ -181,7 +181,7 @@ namespace SureShot
             gridToWrite[0] = new ToWrite[4];
             gridToWrite[1] = new ToWrite[4];
             gridToWrite[2] = new ToWrite[4];
-            int[] rowToOffset = new int[3];
+            int[] columnWidths = new int[3];
 
             gridToWrite[0][0] = new ToWrite(font, "" );
             // The trailing spaces widen this column's measured width, adding gap before the Prev
@@ -237,9 +237,9 @@ namespace SureShot
 
             // Each column's width is its widest measured string; the next column starts that far
             // plus 5 pixels to the right.
-            for (int c = 0; c < rowToOffset.Length; c++)
+            for (int c = 0; c < columnWidths.Length; c++)
             {
-                rowToOffset[c] = getRowWidth(c, gridToWrite);
+                columnWidths[c] = getColumnWidth(c, gridToWrite);
             }
 
             Vector2 posToWriteAt = new Vector2(leftLine, topLine);
@@ -258,7 +258,7 @@ namespace SureShot
                     posToWriteAt.Y += gridToWrite[1][0].stringSize.Y;
                 }
                 posToWriteAt.Y = topLine;
-                posToWriteAt.X += rowToOffset[i] + 5;
+                posToWriteAt.X += columnWidths[i] + 5;
             }
 
             posToWriteAt = new Vector2(leftLine, 380);
@@ -279,14 +279,14 @@ namespace SureShot
             GraphicsDevice.SetRenderTarget(null);
         }
 
-        private int getRowWidth( int row , ToWrite [][] grid )
+        private int getColumnWidth( int column , ToWrite [][] grid )
         {
             int largest = 0;
 
-            for (int i = 0; i < grid[row].Length; i++)
+            for (int i = 0; i < grid[column].Length; i++)
             {
-                if (grid[row][i].stringSize.X > largest)
-                    largest = (int)grid[row][i].stringSize.X;
+                if (grid[column][i].stringSize.X > largest)
+                    largest = (int)grid[column][i].stringSize.X;
             }
 
             return largest;
