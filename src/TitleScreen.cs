@@ -92,24 +92,22 @@ namespace SureShot
             public void Update(GameTime gameTime)
             {
                 byte change = 5;
-                byte temp;
 
-                // The step of 5 divides 255 exactly, so the alpha lands on 0 or 255 without
-                // wrapping past the byte range; the clamp alone would not catch a wrap, because
-                // the cast to Byte happens first.
+                // The step of 5 divides 255 exactly, so the alpha lands on 0 or 255 and the clamp
+                // never has to cut a step short.
                 if (blur && blurColor.A < 255)
                 {
-                    blurColor.A = (Byte)MathHelper.Clamp(temp = (Byte)(blurColor.A + change), 0, 255);
-                    blurColor.R = (Byte)MathHelper.Clamp(temp = (Byte)(blurColor.R + change), 0, 255);
-                    blurColor.G = (Byte)MathHelper.Clamp(temp = (Byte)(blurColor.G + change), 0, 255);
-                    blurColor.B = (Byte)MathHelper.Clamp(temp = (Byte)(blurColor.B + change), 0, 255);
+                    blurColor.A = (Byte)MathHelper.Clamp(blurColor.A + change, 0, 255);
+                    blurColor.R = (Byte)MathHelper.Clamp(blurColor.R + change, 0, 255);
+                    blurColor.G = (Byte)MathHelper.Clamp(blurColor.G + change, 0, 255);
+                    blurColor.B = (Byte)MathHelper.Clamp(blurColor.B + change, 0, 255);
                 }
                 else if (!blur && blurColor.A > 0)
                 {
-                    blurColor.A = (Byte)MathHelper.Clamp(temp = (Byte)(blurColor.A - change), 0, 255);
-                    blurColor.R = (Byte)MathHelper.Clamp(temp = (Byte)(blurColor.R - change), 0, 255);
-                    blurColor.G = (Byte)MathHelper.Clamp(temp = (Byte)(blurColor.G - change), 0, 255);
-                    blurColor.B = (Byte)MathHelper.Clamp(temp = (Byte)(blurColor.B - change), 0, 255);
+                    blurColor.A = (Byte)MathHelper.Clamp(blurColor.A - change, 0, 255);
+                    blurColor.R = (Byte)MathHelper.Clamp(blurColor.R - change, 0, 255);
+                    blurColor.G = (Byte)MathHelper.Clamp(blurColor.G - change, 0, 255);
+                    blurColor.B = (Byte)MathHelper.Clamp(blurColor.B - change, 0, 255);
                 }
             }
         }
@@ -176,12 +174,12 @@ namespace SureShot
             private Player[] players;
 
             private Video video;
-            private VideoPlayer player;
+            private VideoPlayer videoPlayer;
             private Texture2D videoTexture;
 
 
             private int maxNoToDisplay = 10;
-            private int currentRootValue = 0;
+            private int topRowIndex = 0;
 
 
 
@@ -214,8 +212,8 @@ namespace SureShot
                 finalHighScores = new RenderTarget2D(Global.GraphicsDevice, highScores.Width, highScores.Height);
                 multiplayerRendered = new RenderTarget2D(Global.GraphicsDevice, Multiplayer.Width, Multiplayer.Height);
 
-                player = new VideoPlayer();
-                player.Volume = 0.45f;
+                videoPlayer = new VideoPlayer();
+                videoPlayer.Volume = 0.45f;
                 centrePos = new Vector2(SureShot.BackBufferWidth / 2 - toDraw.Width / 2, SureShot.BackBufferHeight / 2 - toDraw.Height / 2);
                 offScreenPos[0] = new Vector2(SureShot.BackBufferWidth, SureShot.BackBufferHeight / 2 - toDraw.Height / 2);
                 offScreenPos[1] = new Vector2(-toDraw.Width, SureShot.BackBufferHeight / 2 - toDraw.Height / 2);
@@ -285,18 +283,18 @@ namespace SureShot
             /// </summary>
             public void moveScoresDown()
             {
-                if (currentRootValue + maxNoToDisplay < Global.highScores.highScores.Count)
+                if (topRowIndex + maxNoToDisplay < Global.highScores.highScores.Count)
                 {
-                    currentRootValue++;
+                    topRowIndex++;
                     renderHighScores();
                 }
             }
 
             public void moveScoresUp()
             {
-                if (currentRootValue > 0)
+                if (topRowIndex > 0)
                 {
-                    currentRootValue--;
+                    topRowIndex--;
                     renderHighScores();
                 }
             }
@@ -389,18 +387,18 @@ namespace SureShot
 
                 // The up arrow, flipped, appears only when rows sit above the view; the down arrow
                 // appears only when rows sit below it.
-                if (currentRootValue > 0)
+                if (topRowIndex > 0)
                     spriteBatch.Draw(arrow, drawHere + new Vector2(100, 50), null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.FlipVertically, 0);
 
-                if (currentRootValue + maxNoToDisplay < Global.highScores.highScores.Count)
+                if (topRowIndex + maxNoToDisplay < Global.highScores.highScores.Count)
                     spriteBatch.Draw(arrow, drawHere + new Vector2(100, 365), null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
 
                 drawHere.Y += 40;
                 drawHere.X = 120;
 
                 // Always reads 10 rows from the top index, so the list must hold at least
-                // currentRootValue + 10 entries.
-                for (int i = currentRootValue; i < currentRootValue + maxNoToDisplay; i++)
+                // topRowIndex + 10 entries.
+                for (int i = topRowIndex; i < topRowIndex + maxNoToDisplay; i++)
                 {
 
 
@@ -436,9 +434,9 @@ namespace SureShot
             {
                 playVid = false;
                 vidStartDelay = TimeSpan.FromSeconds(1);
-                if (player.State == MediaState.Playing)
+                if (videoPlayer.State == MediaState.Playing)
                 {
-                    player.Stop();
+                    videoPlayer.Stop();
                 }
                 // Music is resumed only when it was paused, so closing a page that never paused it
                 // leaves the music state alone.
@@ -459,7 +457,7 @@ namespace SureShot
 
             /// <summary>
             /// Set while the video page is open. The 500 ms delay counts down only once the panel
-            /// is centred and the player is stopped.
+            /// is centred and the video player is stopped.
             /// </summary>
             bool playVid = false;
             TimeSpan vidStartDelay = TimeSpan.FromMilliseconds(500);
@@ -492,14 +490,14 @@ namespace SureShot
                     currentPos.Y = MathHelper.Clamp(currentPos.Y += speed, currentPos.Y, targetPos.Y);
 
 
-                if (playVid && isShowing() && player.State == MediaState.Stopped)
+                if (playVid && isShowing() && videoPlayer.State == MediaState.Stopped)
                 {
                     vidStartDelay -= gameTime.ElapsedGameTime;
                     // After a clip stops, the delay resets to 500 ms, so the video replays in a
                     // loop while the page stays open.
                     if (vidStartDelay < TimeSpan.Zero)
                     {
-                        player.Play(video);
+                        videoPlayer.Play(video);
                         vidStartDelay = TimeSpan.FromMilliseconds(500);
                     }
                 }
@@ -544,9 +542,9 @@ namespace SureShot
             {
                 spriteBatch.Draw(toDraw, currentPos,null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.4f);
 
-                if (player.State == MediaState.Playing)
+                if (videoPlayer.State == MediaState.Playing)
                 {
-                    videoTexture = player.GetTexture();
+                    videoTexture = videoPlayer.GetTexture();
 
                     // The video frame is drawn at 0.7 scale, offset into the page art, at a depth
                     // in front of the page.
@@ -652,14 +650,14 @@ namespace SureShot
             // A drum kit in trial mode goes straight to the unlock page.
             if (!showMenu && signPost.hasFocus())
             {
-                for (PlayerIndex drumkit = PlayerIndex.One; drumkit <= PlayerIndex.Four; drumkit++)
+                for (PlayerIndex padIndex = PlayerIndex.One; padIndex <= PlayerIndex.Four; padIndex++)
                 {
-                    if (GamePad.GetState(drumkit).Buttons.A == ButtonState.Pressed ||
-                        GamePad.GetState(drumkit).Buttons.Start == ButtonState.Pressed)
+                    if (GamePad.GetState(padIndex).Buttons.A == ButtonState.Pressed ||
+                        GamePad.GetState(padIndex).Buttons.Start == ButtonState.Pressed)
                     {
-                        if (Gamer.SignedInGamers[drumkit] != null)
+                        if (Gamer.SignedInGamers[padIndex] != null)
                         {
-                            root.controller.setIndex(drumkit);
+                            root.controller.setIndex(padIndex);
                             Global.click.Play();
                             if(Guide.IsTrialMode && root.controller.isDrumkit())
                             {
@@ -706,7 +704,7 @@ namespace SureShot
 
                 // Clamps the selection rather than wrapping it, and also keeps it valid after the
                 // unlock entry is removed.
-                menuSelection = (int)MathHelper.Clamp(menuSelection, 0, menu.Count - 1);
+                menuSelection = MathHelper.Clamp(menuSelection, 0, menu.Count - 1);
             }
             else if (displayInfo.isShowing() && root.controller.B_Pressed())
             {

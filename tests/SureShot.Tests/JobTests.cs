@@ -186,11 +186,11 @@ namespace SureShot
 
                 for (int i = 0; i < 7; i++)
                     game.Press(Buttons.DPadDown);
-                Assert.Equal(5, Field<int>(game.DisplayInfo, "currentRootValue"));
+                Assert.Equal(5, Field<int>(game.DisplayInfo, "topRowIndex"));
                 Assert.True(arrowAt(150));
                 Assert.False(arrowAt(465));
                 game.Press(Buttons.DPadUp);
-                Assert.Equal(4, Field<int>(game.DisplayInfo, "currentRootValue"));
+                Assert.Equal(4, Field<int>(game.DisplayInfo, "topRowIndex"));
             }
         }
 
@@ -215,7 +215,7 @@ namespace SureShot
                 game.ToMenu();
                 game.Choose("More Games");
                 Assert.Equal(MediaState.Paused, MediaPlayer.State);
-                var player = Field<VideoPlayer>(game.DisplayInfo, "player");
+                var player = Field<VideoPlayer>(game.DisplayInfo, "videoPlayer");
                 game.StepUntil(() => player.State == MediaState.Playing);
                 game.StepUntil(() => player.State == MediaState.Stopped);
                 game.StepUntil(() => player.State == MediaState.Playing);
