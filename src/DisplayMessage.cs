@@ -47,7 +47,7 @@ namespace SureShot
         TimeSpan currentTimePerShake = new TimeSpan();
 
         TimeSpan totalShakeTime = new TimeSpan(0, 0, 0, 0, 150);
-        TimeSpan currenttotalShakeTime = new TimeSpan();
+        TimeSpan currentTotalShakeTime = new TimeSpan();
 
         Vector2 shakeBy = new Vector2();
 
@@ -141,7 +141,7 @@ namespace SureShot
 
             currentDisplayTime = new TimeSpan();
             currentTimePerShake = new TimeSpan();
-            currenttotalShakeTime = new TimeSpan();
+            currentTotalShakeTime = new TimeSpan();
         }
 
         public void renderImage()
@@ -220,11 +220,11 @@ namespace SureShot
 
                     currentDisplayTime += gameTime.ElapsedGameTime;
                     currentTimePerShake += gameTime.ElapsedGameTime;
-                    currenttotalShakeTime += gameTime.ElapsedGameTime;
+                    currentTotalShakeTime += gameTime.ElapsedGameTime;
 
                     // Picks a new random offset of -3..2 pixels each axis every 10 ms during the
                     // shake period; the last offset stays in place afterwards.
-                    if (currenttotalShakeTime < totalShakeTime && currentTimePerShake > timePerShake)
+                    if (currentTotalShakeTime < totalShakeTime && currentTimePerShake > timePerShake)
                     {
                         currentTimePerShake = new TimeSpan();
                         shakeBy = new Vector2(rand.Next(-maxShake, maxShake), rand.Next(-maxShake, maxShake));
@@ -237,10 +237,10 @@ namespace SureShot
                     // keeps growing.
                     byte toColor = 15;
 
-                    color.A = (byte)MathHelper.Clamp((float)(color.A - toColor), 0, 255);
-                    color.B = (byte)MathHelper.Clamp((float)(color.B - toColor), 0, 255);
-                    color.R = (byte)MathHelper.Clamp((float)(color.R - toColor), 0, 255);
-                    color.G = (byte)MathHelper.Clamp((float)(color.G - toColor), 0, 255);
+                    color.A = (byte)MathHelper.Clamp(color.A - toColor, 0, 255);
+                    color.B = (byte)MathHelper.Clamp(color.B - toColor, 0, 255);
+                    color.R = (byte)MathHelper.Clamp(color.R - toColor, 0, 255);
+                    color.G = (byte)MathHelper.Clamp(color.G - toColor, 0, 255);
                     scale += 0.1f;
 
                 }

@@ -158,7 +158,7 @@ namespace SureShot
             {
                 return Content.Load<Texture2D>(dataLoc + toLoad);
             }
-            catch(Exception e)
+            catch (Exception)
             {
                 return Content.Load<Texture2D>(commonDataLoc + toLoad);
             }
@@ -169,7 +169,7 @@ namespace SureShot
             {
                 return Content.Load<SoundEffect>(dataLoc + toLoad);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return Content.Load<SoundEffect>(commonDataLoc + toLoad);
             }

@@ -82,7 +82,7 @@ namespace SureShot
         /// <summary>
         /// if the profile has been requested
         /// </summary>
-        private bool gotPrifile = false;
+        private bool gotProfile = false;
         #endregion
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace SureShot
             {
                 gamer.BeginGetProfile(endGetProfile, gamer);
                 // Set before the callback returns so the request is never issued twice.
-                gotPrifile = true;
+                gotProfile = true;
             }
 
             //assign out their color
@@ -416,7 +416,7 @@ namespace SureShot
         private void resetProfile()
         {
             gamer = null;
-            gotPrifile = false;
+            gotProfile = false;
             playerReady = false;
             playingMultiplayer = false;
         }
@@ -437,10 +437,10 @@ namespace SureShot
             }
             
 
-            if (gamer != null && multiplayer && !gotPrifile)
+            if (gamer != null && multiplayer && !gotProfile)
             {
                 gamer.BeginGetProfile(endGetProfile, gamer);
-                gotPrifile = true;
+                gotProfile = true;
             }
 
             if (profile != null && !playerReady)
