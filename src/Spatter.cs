@@ -24,7 +24,7 @@ namespace SureShot
         Random rand = new Random();
 
         Texture2D[] textures;
-        Texture2D[] splateredTextures;
+        Texture2D[] splatTextures;
 
         SoundEffectInstance splat;
 
@@ -40,13 +40,13 @@ namespace SureShot
             spriteBatch = new SpriteBatch(graphicsDevice);
 
             textures = new Texture2D[2];
-            splateredTextures = new Texture2D[textures.Length];
+            splatTextures = new Texture2D[textures.Length];
 
             textures[0] = Content.Load<Texture2D>(dataLoc + "fragment");
             textures[1] = Content.Load<Texture2D>(dataLoc + "blood");
 
-            splateredTextures[0] = Content.Load<Texture2D>(dataLoc + "fragmentSplat");
-            splateredTextures[1] = Content.Load<Texture2D>(dataLoc + "bloodSplat");
+            splatTextures[0] = Content.Load<Texture2D>(dataLoc + "fragmentSplat");
+            splatTextures[1] = Content.Load<Texture2D>(dataLoc + "bloodSplat");
 
             splat = Content.Load<SoundEffect>(dataLoc + "splat").CreateInstance();
 
@@ -107,7 +107,7 @@ namespace SureShot
                     loc,
                     new Vector2(rand.Next(-8, 8), rand.Next(-25,-15)),
                     textures[type],
-                    splateredTextures[type],
+                    splatTextures[type],
                     MathHelper.Clamp((float)rand.NextDouble(), 0.2f, maxSize),
                     rotationSpeed,
                     rand.Next((int)loc.Y - 50, (int)loc.Y + 200),
@@ -192,7 +192,7 @@ namespace SureShot
 
         private float scale;
 
-        public Spatter(Vector2 locIn, Vector2 velIn, Texture2D textureIn, Texture2D splatTextureIn, float scaleIn, float rotationSpeedIn, int spatterLocIn, float layerIn, int flipImage, SoundEffectInstance splatSoundIn)
+        public Spatter(Vector2 locIn, Vector2 velIn, Texture2D textureIn, Texture2D splatTextureIn, float scaleIn, float rotationSpeedIn, int splatLocIn, float layerIn, int flipImage, SoundEffectInstance splatSoundIn)
         {
             loc = locIn;
             layer = layerIn;
@@ -203,7 +203,7 @@ namespace SureShot
             ttl = new TimeSpan(0, 0, 45); //Time to live.
             currentTime = new TimeSpan();
             groundedTexture = splatTextureIn;
-            splatLoc = spatterLocIn;
+            splatLoc = splatLocIn;
             splatSound = splatSoundIn;
 
             if (flipImage == 0)
